@@ -243,6 +243,7 @@ namespace BrasaNia
         UNIT_FACTION = 55,
         SPACE_PRESSED = 56,
         SPACE_RELEASED = 57,
+        WELCOME = 58,
         /// <summary>
         /// Upper bound of the byte range, not a message.
         /// </summary>
@@ -269,7 +270,8 @@ namespace BrasaNia
         CommRover = 15,
         Tank_Munition_1 = 16,
         Gun_Munition_1 = 17,
-        Gun_Munition_2 = 18
+        Gun_Munition_2 = 18,
+        ParticleGun = 19
     };
 
     public enum ParticleSystems

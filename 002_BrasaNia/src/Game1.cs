@@ -216,6 +216,8 @@ namespace BrasaNia
                 }
             }
 
+            if (tcpConnection != null)
+                tcpConnection.ProcessMessages();
             UpdateInput();
             UpdateBasedOnCommandState();
             UpdateMovement();
@@ -513,7 +515,7 @@ namespace BrasaNia
 
             Texture2D textbox = Content.Load<Texture2D>(@"Graphics\Interface\textbox_1");
             Texture2D cursor = Content.Load<Texture2D>(@"Graphics\Interface\text_cursor");
-            CmdLine = new TextBox(this, (int)ControlIds.CmdLine, TextBoxFont1, textbox, cursor);
+            CmdLine = new TextBox(this, (int)ControlIds.TextBoxCommandLine, TextBoxFont1, textbox, cursor);
             CmdLine.Position = new Vector2(5, graphics.PreferredBackBufferHeight - 50);
             CmdLine.Hide();
             CmdLine.SetTextOffset(5, 4);
@@ -1290,7 +1292,7 @@ namespace BrasaNia
                 return;
             MsgCodes code = (MsgCodes)(byte)parts[0][0];
 
-            if (code == MsgCodes.HELLO)
+            if (code == MsgCodes.WELCOME)
             {
                 // Create a player.
                 Player clientPlayer = new Player();
@@ -1881,6 +1883,7 @@ namespace BrasaNia
             if (NewObj.ObjType == ObjTypes.Boulder) return;
 
             SetupParticleSystem(ref NewObj.SmokeParticleEngine, ParticleSystems.Smoke);
+            SetupParticleSystem(ref NewObj.DustParticleEngine, ParticleSystems.Dust);
 
             int nRadius = NewObj.SizeX / 2;
             if (NewObj.SizeY < NewObj.SizeX)
@@ -2177,7 +2180,7 @@ namespace BrasaNia
 
         public void ProcessControlKeydown(TextBox Control, char key)
         {
-            if (Control.Id == (int)ControlIds.CmdLine)
+            if (Control.Id == (int)ControlIds.TextBoxCommandLine)
             {
                 if (key == '\r')
                 {
@@ -3382,7 +3385,7 @@ namespace BrasaNia
                     }
                     else
                     {
-                        if (Gun.ReadyToFire == true)
+                        if (Gun.ReadyToFire == true && Gun.MunitionObjType != ObjTypes.None)
                         {
                             newShot = new Munition(theObj, Gun, GetSprite(Images.GAME_SPRITE));
                             MunitionsList.Add(newShot);

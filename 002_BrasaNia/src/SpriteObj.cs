@@ -221,13 +221,13 @@ namespace BrasaNia
                         Vector2 TankTreadRotationOrigin = Vector2.Zero;
                         Vector2 HullNewPosition = DrawPosition;
 
-                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_RIGHT_TREAD_1) / 2;
-                        TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_RIGHT_TREAD_1) / 2;
+                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_BODY) / 2;
+                        TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_BODY) / 2;
 
                         HullNewPosition.X += thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_TURRET_1);
                         // The hull is shifted right by one turret frame width and centred
                         // vertically against the turret frame height.
-                        HullNewPosition.Y += ((thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_TURRET_1) - thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_RIGHT_TREAD_1)) / 2);
+                        HullNewPosition.Y += ((thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_TURRET_1) - thisSprite.GetFrameHeight((int)GameSpriteFrames.TANK_BODY)) / 2);
 
 
                         Vector2 TreadNewPosition3 = HullNewPosition;
@@ -235,7 +235,7 @@ namespace BrasaNia
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition3, TankTreadRotationOrigin);
 
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, TreadNewPosition3,
-                            thisSprite.GetFrameDims((int)(int)GameSpriteFrames.TANK_RIGHT_TREAD_1), drawColor, RotationAngleInRadians, 
+                            thisSprite.GetFrameDims((int)(int)GameSpriteFrames.TANK_BODY), drawColor, RotationAngleInRadians, 
                             TankTreadRotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
 
@@ -251,7 +251,7 @@ namespace BrasaNia
 
                         // The left tread's origin lies past its own right edge by half a tread
                         // width, so it swings about the hull centre instead of its own.
-                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth(vehicle.GetFrameForLTrackState()) + thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_RIGHT_TREAD_1) / 2;
+                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth(vehicle.GetFrameForLTrackState()) + thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_BODY) / 2;
                         TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight(vehicle.GetFrameForLTrackState()) / 2;
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition1, TankTreadRotationOrigin);
 
@@ -265,7 +265,7 @@ namespace BrasaNia
 
                         // A negative origin places the right tread's pivot to its left, on the
                         // hull side. The extra 1 pixel separates it from the hull.
-                        TankTreadRotationOrigin.X = (thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_RIGHT_TREAD_1) / 2 + 1) * -1;
+                        TankTreadRotationOrigin.X = (thisSprite.GetFrameWidth((int)GameSpriteFrames.TANK_BODY) / 2 + 1) * -1;
                         TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight(vehicle.GetFrameForRTrackState()) / 2;
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition2, TankTreadRotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, TreadNewPosition2,
@@ -339,7 +339,7 @@ namespace BrasaNia
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
-                            thisSprite.GetFrameDims((int)GameSpriteFrames.BARRIER), drawColor, RotationAngleInRadians, RotationOrigin,
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.EVIL_BARRIER_1), drawColor, RotationAngleInRadians, RotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
                     } break;
                 case ObjTypes.Boulder:
@@ -359,7 +359,7 @@ namespace BrasaNia
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
-                            thisSprite.GetFrameDims((int)GameSpriteFrames.FENCE), drawColor, RotationAngleInRadians, RotationOrigin,
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.FENCE_1), drawColor, RotationAngleInRadians, RotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
                     } break;
                 case ObjTypes.XBeam:
@@ -369,7 +369,7 @@ namespace BrasaNia
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
-                            thisSprite.GetFrameDims((int)GameSpriteFrames.X_BEAM), drawColor, RotationAngleInRadians, RotationOrigin,
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.XBEAM_1), drawColor, RotationAngleInRadians, RotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
                     } break;
                 case ObjTypes.Jeep:
@@ -389,7 +389,7 @@ namespace BrasaNia
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);   // this is needed to make sure he "spins" around the right point
 
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
-                            thisSprite.GetFrameDims((int)GameSpriteFrames.EVIL_HOVERTANK_BODY), drawColor, RotationAngleInRadians, RotationOrigin,
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.HOVER_TANK), drawColor, RotationAngleInRadians, RotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
 
                         // Components are drawn after the body so they appear on top, and they use
@@ -404,11 +404,11 @@ namespace BrasaNia
                         Vector2 TankTreadRotationOrigin = Vector2.Zero;
                         Vector2 HullNewPosition = DrawPosition;
 
-                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGTANK) / 2;
-                        TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_BIGTANK) / 2;
+                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGBOY_BODY) / 2;
+                        TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_BIGBOY_BODY) / 2;
 
-                        HullNewPosition.X += thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGTANK_TURRET_1);
-                        HullNewPosition.Y += ((thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_BIGTANK_TURRET_1) - thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_BIGTANK)) / 2);
+                        HullNewPosition.X += thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_TURRET_GUN_1);
+                        HullNewPosition.Y += ((thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_TURRET_GUN_1) - thisSprite.GetFrameHeight((int)GameSpriteFrames.EVIL_BIGBOY_BODY)) / 2);
 
 
                         Vector2 TreadNewPosition3 = HullNewPosition;
@@ -416,7 +416,7 @@ namespace BrasaNia
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition3, TankTreadRotationOrigin);
 
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, TreadNewPosition3,
-                            thisSprite.GetFrameDims((int)GameSpriteFrames.EVIL_BIGTANK), drawColor, RotationAngleInRadians, 
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.EVIL_BIGBOY_BODY), drawColor, RotationAngleInRadians, 
                             TankTreadRotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
 
@@ -428,7 +428,7 @@ namespace BrasaNia
                         TreadNewPosition1.X += vehicle.LTrackXOffset;
                         TreadNewPosition1.Y += vehicle.LTrackYOffset;
 
-                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth(vehicle.GetFrameForLTrackState()) + thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGTANK) / 2;
+                        TankTreadRotationOrigin.X = thisSprite.GetFrameWidth(vehicle.GetFrameForLTrackState()) + thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGBOY_BODY) / 2;
                         TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight(vehicle.GetFrameForLTrackState()) / 2;
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition1, TankTreadRotationOrigin);
 
@@ -442,7 +442,7 @@ namespace BrasaNia
 
                         // Unlike the BattleTank case, there is no extra 1-pixel gap on the right
                         // tread.
-                        TankTreadRotationOrigin.X = (thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGTANK) / 2) * -1;
+                        TankTreadRotationOrigin.X = (thisSprite.GetFrameWidth((int)GameSpriteFrames.EVIL_BIGBOY_BODY) / 2) * -1;
                         TankTreadRotationOrigin.Y = thisSprite.GetFrameHeight(vehicle.GetFrameForRTrackState()) / 2;
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition2, TankTreadRotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, TreadNewPosition2,
@@ -486,6 +486,7 @@ namespace BrasaNia
                 DrawTurrets(game, DrawPosition, drawColor, ScaleFactor);
 
             DrawParticleEngine(game, SmokeParticleEngine);
+            DrawParticleEngine(game, DustParticleEngine);
 
         }
 
@@ -960,7 +961,7 @@ namespace BrasaNia
                     Mass = 300;
                     break;                
                 case ObjTypes.Barrier:
-                    Frame = (int)GameSpriteFrames.BARRIER;
+                    Frame = (int)GameSpriteFrames.EVIL_BARRIER_1;
                     nFrameWidth = sprite.GetFrameWidth(Frame);
                     nFrameHeight = sprite.GetFrameHeight(Frame);
                     AccelerationRate = 0;
@@ -999,7 +1000,7 @@ namespace BrasaNia
                     break;
 
                 case ObjTypes.Fence:
-                    Frame = (int)GameSpriteFrames.FENCE;
+                    Frame = (int)GameSpriteFrames.FENCE_1;
                     nFrameWidth = sprite.GetFrameWidth(Frame);
                     nFrameHeight = sprite.GetFrameHeight(Frame);
                     AccelerationRate = 0;
@@ -1009,7 +1010,7 @@ namespace BrasaNia
                     Mass = 20;
                     break;
                 case ObjTypes.XBeam:
-                    Frame = (int)GameSpriteFrames.X_BEAM;
+                    Frame = (int)GameSpriteFrames.XBEAM_1;
                     nFrameWidth = sprite.GetFrameWidth(Frame);
                     nFrameHeight = sprite.GetFrameHeight(Frame);
                     AccelerationRate = 0;
@@ -1019,7 +1020,7 @@ namespace BrasaNia
                     Mass = 20;
                     break;
                 case ObjTypes.HoverTank:
-                    Frame = (int)GameSpriteFrames.EVIL_HOVERTANK_BODY;
+                    Frame = (int)GameSpriteFrames.HOVER_TANK;
                     nFrameWidth = sprite.GetFrameWidth(Frame);
                     nFrameHeight = sprite.GetFrameHeight(Frame);
                     AddTurret(GameSpriteFrames.TANK_TURRET_1);
@@ -1046,15 +1047,15 @@ namespace BrasaNia
                     break;
 
                 case ObjTypes.Tank_Munition_1:
-                    Frame = (int)GameSpriteFrames.EVIL_TANK_MUNITION;
+                    Frame = (int)GameSpriteFrames.TANK_MUNITION_1;
                     break;
 
                 case ObjTypes.Gun_Munition_1:
-                    Frame = (int)GameSpriteFrames.EVIL_GUN_MUNITION;
+                    Frame = (int)GameSpriteFrames.GUN_MUNITION_1;
                     break;
 
                 case ObjTypes.Gun_Munition_2:
-                    Frame = (int)GameSpriteFrames.EVIL_GUN_MUNITION_2;
+                    Frame = (int)GameSpriteFrames.GUN_MUNITION_2;
                     break;
             }
 
@@ -1265,17 +1266,17 @@ namespace BrasaNia
                 // any unit that is not a HoverTank, yields frame 0.
                 switch ((int)ConstantMotionState)
                 {
-                    case 0: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_DOWN_BOTH_WHITE;
+                    case 0: nRetVal = (int)GameSpriteFrames.FAN_1A;
                         break;
-                    case 1: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_DOWN_LEFT_WHITE;
+                    case 1: nRetVal = (int)GameSpriteFrames.FAN_1B;
                         break;                         
-                    case 2: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_DOWN_RIGHT_WHITE;
+                    case 2: nRetVal = (int)GameSpriteFrames.FAN_1C;
                         break;              
-                    case 3: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_DEAD_CENTER_HIGH;
+                    case 3: nRetVal = (int)GameSpriteFrames.FAN_1D;
                         break;  
-                    case 4: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_DOWN_BOTH_GLOWING;
+                    case 4: nRetVal = (int)GameSpriteFrames.FAN_1E;
                         break;                          
-                    case 5: nRetVal = (int)GameSpriteFrames.EVIL_HOVERTANK_WHITE_GLOWING_HIGH;
+                    case 5: nRetVal = (int)GameSpriteFrames.FAN_1F;
                         break;                        
                 }
             }

@@ -337,7 +337,7 @@ namespace BrasaNia
                 // Flamethrower sets only the munition type and damage. Rate, timer and explosion
                 // values stay as they were before this call.
                 case GunTypes.Flamethrower:
-                    m_MunitionObjType = ObjTypes.None;
+                    m_MunitionObjType = ObjTypes.ParticleGun;
                     m_nDamage = 100;
                     break;
                 case GunTypes.MachineGun:

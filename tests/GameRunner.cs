@@ -1,0 +1,54 @@
+using System;
+using System.Reflection;
+using BrasaNia;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BrasaNia.Tests
+{
+    /// <summary>
+    /// Starts the real game for a test and steps it frame by frame.
+    /// </summary>
+    public sealed class GameRunner : IDisposable
+    {
+        public readonly Game1 Game = new Game1();
+
+        public GameRunner()
+        {
+            Frames(3);
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        /// <summary>
+        /// Types a line into the command line the way the window's keys reach it, Enter included.
+        /// </summary>
+        public void Command(string line)
+        {
+            Game.CmdLine.Show();
+            Game.CmdLine.HasFocus = true;
+            foreach (char c in line + "\r")
+                Game.CmdLine.ProcessCharacterInput(c);
+        }
+
+        public object Call(string method, params object[] args)
+        {
+            foreach (MethodInfo m in typeof(Game1).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (m.Name == method && m.GetParameters().Length == args.Length)
+                    return m.Invoke(Game, args);
+            }
+            throw new MissingMethodException(method);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}

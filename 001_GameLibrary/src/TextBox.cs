@@ -47,6 +47,15 @@ namespace GameLibrary
             m_nCursor = 0;
         }
 
+        /// <summary>
+        /// Showing the box gives it focus, hiding it drops focus.
+        /// </summary>
+        public override void Show()
+        {
+            HasFocus = true;
+            base.Show();
+        }
+
         public override void Hide()
         {
             HasFocus = false;

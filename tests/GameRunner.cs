@@ -46,6 +46,21 @@ namespace BrasaNia.Tests
             throw new MissingMethodException(method);
         }
 
+        public object Field(string name)
+        {
+            return typeof(Game1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game);
+        }
+
+        /// <summary>
+        /// Leaves only the player's unit and the given ones in the world.
+        /// </summary>
+        public void Keep(params SpriteObj[] others)
+        {
+            Game.DrawingList.RemoveAll(o => o != Game.thisPlayer.Selected && Array.IndexOf(others, o) < 0);
+            Game.MovingList.RemoveAll(o => o != Game.thisPlayer.Selected && Array.IndexOf(others, o) < 0);
+            Game.MunitionsList.Clear();
+        }
+
         public void Dispose()
         {
             Game.Dispose();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using BrasaNia;
 using Xunit;
@@ -40,7 +41,9 @@ namespace BrasaNia.Tests
         {
             foreach (MethodInfo m in typeof(Game1).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
-                if (m.Name == method && m.GetParameters().Length == args.Length)
+                ParameterInfo[] ps = m.GetParameters();
+                if (m.Name == method && ps.Length == args.Length
+                    && ps.Select((p, i) => p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits))
                     return m.Invoke(Game, args);
             }
             throw new MissingMethodException(method);
@@ -61,9 +64,21 @@ namespace BrasaNia.Tests
             Game.MunitionsList.Clear();
         }
 
+        /// <summary>
+        /// Disposing a game closes OpenAL, but MonoGame keeps marking its sound system as started
+        /// and keeps the dead sound instances in static pools, so the next game of the same process
+        /// would make its waves without a sound device: it is marked as not started again, and the
+        /// pools are emptied.
+        /// </summary>
         public void Dispose()
         {
             Game.Dispose();
+            Type effect = typeof(Microsoft.Xna.Framework.Audio.SoundEffect);
+            FieldInfo state = effect.GetField("_systemState", BindingFlags.Static | BindingFlags.NonPublic);
+            state.SetValue(null, Enum.ToObject(state.FieldType, 0));
+            Type pool = effect.Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool");
+            foreach (string list in new[] { "_playingInstances", "_pooledInstances" })
+                ((System.Collections.IList)pool.GetField(list, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
     }
 }

@@ -107,7 +107,9 @@ namespace BrasaNia.Tests
                 Turret flame = viper.Guns.Single(g => g.GunType == GunTypes.Flamethrower);
                 Assert.Equal(ObjTypes.ParticleGun, flame.MunitionObjType);
                 viper.CmdState.FireGun = true;
+                viper.CmdState.IncreaseSpeed = true;
                 run.Frames(5);
+                Assert.True(viper.VelocitySpeed > 0, "the viper drives");
                 Assert.True(flame.MunitionParticleEngine.ParticleCount > 0);
                 Assert.All(run.Game.MunitionsList, m => Assert.Equal(ObjTypes.Gun_Munition_1, m.ObjType));
             }

@@ -170,6 +170,11 @@ namespace BrasaNia
             catch (ObjectDisposedException)
             {
             }
+            finally
+            {
+                // a Stop that came before the listener started leaves it to be closed here
+                m_Listener.Stop();
+            }
         }
 
         private void Connect(IPEndPoint server)

@@ -150,5 +150,28 @@ namespace BrasaNia.Tests
                 run.Frames(2);
             }
         }
+
+        [Fact]
+        public void KillallAfterAFailedJoinEmptiedTheWorldLeavesTheGameRunning()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                Game1 game = run.Game;
+                run.Command("join 127.0.0.1 1");
+                for (int i = 0; i < 500 && game.tcpConnection != null; i++)
+                {
+                    run.Frames(1);
+                    System.Threading.Thread.Sleep(10);
+                }
+                Assert.Equal("Disconnected", game.strDebugStrings[0]);
+                Assert.Empty(game.DrawingList);
+
+                run.Command("killall");
+                run.Frames(1);
+                run.Command("reset");
+                Assert.Equal(ObjTypes.HoverTank, game.thisPlayer.Selected.ObjType);
+                Assert.Contains(game.DrawingList, o => o.Faction == 1);
+            }
+        }
     }
 }

@@ -1744,7 +1744,7 @@ namespace BrasaNia
 
         private void CreateExplosion(Vector2 ExPosition, float fScaleFactor, float fExplosionSpeed)
         {
-            int nExp = random.Next(0, 10); // IMAGE_EXPLOSION0 (4) .. IMAGE_EXPLOSION10 (14)
+            int nExp = random.Next(0, 11); // IMAGE_EXPLOSION0 (4) .. IMAGE_EXPLOSION10 (14)
             Images img = (Images)(nExp + 4);
             Explosion Exp = new Explosion(img, GetSprite(img));
             if(fScaleFactor != 0)
@@ -3593,9 +3593,9 @@ namespace BrasaNia
         protected void KillAll(SpriteObj Killer, int nFaction)
         {
             int nIdx = this.DrawingList.Count - 1;
-            SpriteObj theObj = this.DrawingList[nIdx];
             while (nIdx > 0)
             {
+                SpriteObj theObj = this.DrawingList[nIdx];
                 if (theObj != Killer)
                 {
                     if (nFaction == -1 || nFaction == theObj.Faction)
@@ -3605,7 +3605,6 @@ namespace BrasaNia
                 }
 
                 nIdx--;
-                theObj = this.DrawingList[nIdx];
             }
         }
 

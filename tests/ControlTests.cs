@@ -140,9 +140,13 @@ namespace BrasaNia.Tests
                 run.Command("fps");
                 Assert.Equal(false, run.Field("EnableFrameRateCounter"));
 
+                run.Command("switch jeep"); // the player's unit is no longer the first object
                 run.Command("killall 1");
-                Assert.DoesNotContain(game.DrawingList.Skip(1), o => o.Faction == 1);
+                Assert.DoesNotContain(game.DrawingList, o => o.Faction == 1);
                 Assert.Contains(game.DrawingList, o => o.Faction == 0);
+
+                run.Command("killall");
+                Assert.Same(game.thisPlayer.Selected, Assert.Single(game.DrawingList));
 
                 run.Command("reset");
                 Assert.NotSame(tank, game.thisPlayer.Selected);

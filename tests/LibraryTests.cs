@@ -103,6 +103,43 @@ namespace BrasaNia.Tests
         }
     }
 
+    public class SpriteAndWindowTests
+    {
+        [Fact]
+        public void FrameLookupsFallBackToTheFirstFrameOrNone()
+        {
+            Sprite sprite = new Sprite();
+            sprite.AddFrame(3, 4, 10, 20);
+            Assert.Equal(new Rectangle(3, 4, 10, 20), sprite.GetFrameDims(5));
+            sprite.ClearFrames();
+            Assert.Equal(Rectangle.Empty, sprite.GetFrameDims(0));
+        }
+
+        [Fact]
+        public void AWindowWithNoSpriteShowsAGrayBox()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                GraphicsDevice device = run.Game.GraphicsDevice;
+                InfoWindow window = new InfoWindow(run.Game);
+                window.SetPosition(2, 2);
+                window.Show();
+                RenderTarget2D target = new RenderTarget2D(device, 50, 50);
+                SpriteBatch sb = new SpriteBatch(device);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                sb.Begin();
+                window.Draw(sb);
+                sb.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[50 * 50];
+                target.GetData(pixels);
+                Assert.Equal(Color.LightGray, pixels[10 * 50 + 10]);
+                Assert.Equal(Color.Black, pixels[45 * 50 + 45]); // 40 by 40
+            }
+        }
+    }
+
     public class ParticleEngineTests
     {
         [Fact]

@@ -80,6 +80,15 @@ namespace BrasaNia.Tests
                     Assert.Equal(ObjTypes.BattleTank, unit.ObjType);
                     Assert.Equal(2, game.PlayerList.Count);
 
+                    // the timed updates go out from the game's frames, never between them
+                    Thread.Sleep(200);
+                    client.ProcessMessages();
+                    int count = got.Count;
+                    Thread.Sleep(300);
+                    client.ProcessMessages();
+                    Assert.Equal(count, got.Count);
+                    Assert.True(Until(() => got.Count > count, pump), "updates resume with the frames");
+
                     // the client's keys and turret drive its unit on the host
                     client.SendData(MsgCodes.UP_PRESSED);
                     client.SendData(Msg(MsgCodes.TURRET_ANGLE, 45));
@@ -116,12 +125,14 @@ namespace BrasaNia.Tests
                 host.SendData(MsgCodes.WELCOME);
                 host.SendData(Msg(MsgCodes.UPDATE_OBJ, 7, (int)ObjTypes.BattleTank, 200, 0, 1000));
                 host.SendData(Msg(MsgCodes.UPDATE_OBJ, 8, (int)ObjTypes.FatBottom, -100, -100, 150));
+                host.SendData(Msg(MsgCodes.UPDATE_OBJ, 9, (int)ObjTypes.HoverTank, 100, 100, 500));
                 host.SendData(Msg(MsgCodes.YOUR_UNIT_ID, 7, 107));
                 Assert.True(Until(() => game.thisPlayer.Selected != null, pump));
                 Assert.Equal(7, game.thisPlayer.Selected.ID);
                 Assert.Equal(107, game.thisPlayer.Selected.Faction);
                 Assert.Equal("Joined", game.strDebugStrings[0]);
-                Assert.Equal(2, game.DrawingList.Count);
+                Assert.Equal(3, game.DrawingList.Count);
+                Assert.NotEqual(0, game.GetSpriteObjByID(9).SizeX); // the host's hover tank can be hit
 
                 host.SendData(Msg(MsgCodes.PING_REQUEST));
                 Assert.True(Until(() => atHost.Any(m => m[0] == (char)MsgCodes.PING), pump), "the client answers a ping");

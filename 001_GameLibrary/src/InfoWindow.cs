@@ -25,12 +25,13 @@ namespace GameLibrary
         private Color TintColor;
         private Vector2 m_Position = Vector2.Zero;
         /// <summary>
-        /// TintColor is not set here, so it keeps the default Color value.
+        /// With no tint given, the window is drawn untinted (white).
         /// </summary>
         public InfoWindow(Game theGame)
         {
             this.game = theGame;
             this.SetSprite(null);
+            this.TintColor = Color.White;
         }
         public InfoWindow(Game theGame,Sprite bg, Color tintColor)
         {

@@ -110,13 +110,14 @@ namespace GameLibrary
         public void Update()
         {
             this.GenerationTimer += this.GenerationInterval;
-            // The comparison is strict, so the timer must pass 1. Example: interval 0.25 goes .25,
-            // .5, .75, 1.0, 1.25, so one particle is spawned every fifth update.
-            if (this.GenerationTimer > 1)
+            // Example: interval 0.25 goes .25, .5, .75, 1.0, so one particle is spawned every
+            // fourth update.
+            if (this.GenerationTimer >= 1)
             {
-                // The cast truncates the fraction, and resetting to 0 drops the leftover.
+                // The cast truncates the fraction, and only the whole particles spawned are taken
+                // off, so the leftover carries over.
                 int num = (int)this.GenerationTimer; // if it's more than 1, make multiple particles per frame
-                this.GenerationTimer = 0;
+                this.GenerationTimer -= num;
                 for (int i = 0; i < num; i++)
                 {
                     particles.Add(GenerateNewParticle());

@@ -103,12 +103,12 @@ namespace GameLibrary
         }
 
         /// <summary>
-        /// An out-of-range index falls back to the first frame rather than returning an empty
-        /// rectangle.
+        /// An out-of-range index falls back to the first frame, or to an empty rectangle when the
+        /// sprite has no frames.
         /// </summary>
         public Rectangle GetFrameDims(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
-                return FrameDimensions.ElementAt(0); // shouldn't be 0, but better default than crash
+                return FrameDimensions.ElementAtOrDefault(0); // shouldn't be 0, but better default than crash
             }
             return FrameDimensions.ElementAt<Rectangle>(nFrame);
         }

@@ -77,6 +77,7 @@ namespace BrasaNia
         private int PingUpdateInterval = 5000;
 
         private System.Timers.Timer UpdateTimer;
+        private volatile bool m_bTimedUpdateDue;
         private static int MaxPingUpdateInterval = 10*1000;
         private static int MinPingUpdateInterval = 1 * 1000;
 
@@ -218,6 +219,11 @@ namespace BrasaNia
 
             if (tcpConnection != null)
                 tcpConnection.ProcessMessages();
+            if (m_bTimedUpdateDue)
+            {
+                m_bTimedUpdateDue = false;
+                OnTimedUpdateEvent(this, null);
+            }
             UpdateInput();
             UpdateBasedOnCommandState();
             UpdateMovement();
@@ -819,6 +825,7 @@ namespace BrasaNia
                         int Y = 0;
                         for (int nRow = 0; nRow < 4; nRow += 2)
                         {
+                            X = 0;
                             for (int nCol = 0; nCol < 4; nCol += 2)
                             {
                                 sprite.AddFrame(X, Y, nBGDim, nBGDim);
@@ -1039,13 +1046,17 @@ namespace BrasaNia
 
         private void StartUpdateTimer()
         {
+            if (UpdateTimer != null)
+                UpdateTimer.Dispose();
             UpdateTimer = new System.Timers.Timer();
-            UpdateTimer.Elapsed += new ElapsedEventHandler(OnTimedUpdateEvent);
+            // the timer only marks the update as due; Update runs it on the game's thread, where
+            // the object lists are changed
+            UpdateTimer.Elapsed += (source, e) => m_bTimedUpdateDue = true;
             UpdateTimer.Interval = 50;
             UpdateTimer.Enabled = true;
         }
 
-        //Specify what you want to happen when the Elapsed event is raised.
+        //Specify what you want to happen after the Elapsed event is raised.
         private void OnTimedUpdateEvent(object source, ElapsedEventArgs e)
         {
             m_nLastUpdateTime = DateTime.Now.Ticks / 10000;
@@ -3593,7 +3604,7 @@ namespace BrasaNia
         protected void KillAll(SpriteObj Killer, int nFaction)
         {
             int nIdx = this.DrawingList.Count - 1;
-            while (nIdx > 0)
+            while (nIdx >= 0)
             {
                 SpriteObj theObj = this.DrawingList[nIdx];
                 if (theObj != Killer)
@@ -3704,8 +3715,8 @@ namespace BrasaNia
             SpriteObj CollidedWith = CheckCollisionsWithProjection(Shot, Shot.FiredById, Shot.TrajectoryAngle, (int)Shot.VelocitySpeed);
             if (CollidedWith != null)
             {
-                Shot.VelocitySpeed = 0;
                 Shot.Position = this.FindCollidedPosition(Shot, CollidedWith, (int)Shot.VelocitySpeed);
+                Shot.VelocitySpeed = 0;
                 DoDamage(CollidedWith, Shot.FiredById, Shot.Damage);
                 return false;
             }

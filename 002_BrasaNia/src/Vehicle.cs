@@ -6,8 +6,8 @@ namespace BrasaNia
 {
     /// <summary>
     /// Sprite-based vehicle whose turrets, movement tuning, health, mass and track or leg animation
-    /// are set per ObjTypes in the constructor. Types without a case keep zero size and default
-    /// tuning.
+    /// are set per ObjTypes in the constructor. Types without a case keep the size and tuning
+    /// that SpriteObj gave them.
     /// </summary>
     public class Vehicle : SpriteObj
     {
@@ -18,8 +18,8 @@ namespace BrasaNia
             // type keeps zero offsets.
             CalculateTrackOffsets();
 
-            int nWidth = 0;
-            int nHeight = 0;
+            int nWidth = SizeX;
+            int nHeight = SizeY;
 
             switch (thisObjType)
             {
@@ -253,8 +253,8 @@ namespace BrasaNia
                 BrakeRate = AccelerationRate;
             }
 
-            // Called once after the switch; a type with no case reaches here with a size of 0 by
-            // 0.
+            // Called once after the switch; a type with no case reaches here with the size
+            // SpriteObj set.
             SetSize(nWidth, nHeight);
             return;
             

@@ -23,7 +23,7 @@ namespace GameLibrary
         public string text;
         public Sprite sprite;
         public Vector2 PositionOffset = Vector2.Zero;
-        public Color textColor = new Color(Color.Black.ToVector4());
+        public Color textColor = Color.Black;
 
         public ButtonToolTip(SpriteFont ToolTipFont, string ToolTipText, Sprite ToolTipSprite, Vector2 ToolTipOffset) { Create(ToolTipFont, ToolTipText, ToolTipSprite, ToolTipOffset); }
         private void Create(SpriteFont ToolTipFont, string ToolTipText, Sprite ToolTipSprite, Vector2 ToolTipOffset)
@@ -128,7 +128,7 @@ namespace GameLibrary
             if (ToolTip == null)
                 return false;
 
-            ToolTip.textColor = new Color((int)col.R, (int)col.G, (int)col.B, (int)col.A);
+            ToolTip.textColor = col;
             return true;
         }
 

@@ -52,7 +52,7 @@ namespace GameLibrary
             for (int i = 0; i < nMaxNameLength; i++)
             {
                 //Do name endings
-                if (i >= nMaxNameLength - 2 && nConsonantsInARow == 0 && bIsFemale != false)
+                if (i >= nMaxNameLength - 2 && nConsonantsInARow == 0 && bIsFemale)
                 {
                     // A female ending takes one of the last two slots, but only right after a
                     // consonant (nConsonantsInARow is 0). So inside the loop an ending never

@@ -163,7 +163,7 @@ namespace GameLibrary
             // always start unrotated.
             float angularVelocity = AngularVelocityFactor * (float)(random.NextDouble() * 2 - 1);
             
-            float size = (float)(this.SizeFactor * random.Next(this.SizeMin, this.SizeMax));
+            float size = this.SizeFactor * random.Next(this.SizeMin, this.SizeMax);
             int ttl = this.TimeToLiveBase + random.Next(this.TimeToLiveVariable);
             return new Particle(texture, position, velocity, angle, angularVelocity, color, size, ttl);
         }

@@ -63,7 +63,7 @@ namespace GameLibrary
             if (nIndex < 0 || nIndex>= FrameDimensions.Count) {
                 return false;
             }
-            Rectangle frame = (Rectangle.Empty);
+            Rectangle frame = Rectangle.Empty;
             frame.X = FrameX;
             frame.Y = FrameY;
             frame.Width = FrameWidth;
@@ -93,7 +93,7 @@ namespace GameLibrary
         }
         public void AddFrame(int FrameX, int FrameY, int FrameWidth, int FrameHeight)
         {
-            Rectangle frame = (Rectangle.Empty);
+            Rectangle frame = Rectangle.Empty;
             frame.X = FrameX;
             frame.Y = FrameY;
             frame.Width = FrameWidth;
@@ -110,7 +110,7 @@ namespace GameLibrary
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return FrameDimensions.ElementAtOrDefault(0); // shouldn't be 0, but better default than crash
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame);
+            return FrameDimensions.ElementAt(nFrame);
         }
         public int GetFrameCenterX(int nFrame) {
             // Integer division rounds the half width down. Example: X 10 and width 5 give 12.
@@ -136,37 +136,37 @@ namespace GameLibrary
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Width;
+            return FrameDimensions.ElementAt(nFrame).Width;
         }
         public int GetFrameHeight(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Height;
+            return FrameDimensions.ElementAt(nFrame).Height;
         }
         public int GetFrameLeft(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Left;
+            return FrameDimensions.ElementAt(nFrame).Left;
         }
         public int GetFrameRight(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Right;
+            return FrameDimensions.ElementAt(nFrame).Right;
         }
         public int GetFrameTop(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Top;
+            return FrameDimensions.ElementAt(nFrame).Top;
         }
         public int GetFrameBottom(int nFrame) {
             if (nFrame < 0 || nFrame >= FrameDimensions.Count) {
                 return 0;
             }
-            return FrameDimensions.ElementAt<Rectangle>(nFrame).Bottom;
+            return FrameDimensions.ElementAt(nFrame).Bottom;
         }
     }
 }

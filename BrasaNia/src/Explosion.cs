@@ -24,8 +24,8 @@ namespace BrasaNia
         public float Frame;
         float MaxFrame = 25;
         public Vector2 Position = Vector2.Zero;
-        public float ScaleFactor = 1f;
-        public float ExplosionSpeed = 0.3f;
+        public float ScaleFactor = DefaultScaleFactor;
+        public float ExplosionSpeed = DefaultExplosionSpeed;
         public Sprite thisSprite;
         public bool MarkForRemoval;
 

@@ -19,7 +19,7 @@ namespace BrasaNia
     public class Game1 : Game
     {
         static char[] strSpaceDelimiter = { ' ' };
-        static char[] strMsgStartEndDelimiters = { (char)2, (char)3 };
+        static char[] strMsgStartEndDelimiters = { (char)MsgCodes.START_MSG, (char)MsgCodes.END_MSG };
 
         // AUDIO
         AudioEngine audioEngine;
@@ -137,7 +137,7 @@ namespace BrasaNia
             PreLoadAll();
             LoadAll();
 
-            int rnd = random.Next(0, 5);
+            int rnd = random.Next(0, (int)Songs.MAX_SONGS);
             PlaySong((Songs)rnd);
         }
 
@@ -191,7 +191,7 @@ namespace BrasaNia
                         {
                             // computer controlled guns reload slower
                             if (!theObj.PlayerControlled)
-                                Gun.ReadyToFireTimer += Gun.FiringRate * 0.25f;
+                                Gun.ReadyToFireTimer += Gun.FiringRate * GameConstants.EnemyFiringRateMultiplier;
                             else
                                 Gun.ReadyToFireTimer += Gun.FiringRate;
                         }
@@ -955,7 +955,7 @@ namespace BrasaNia
             MunitionsList.Clear();
             LoadAll();
 
-            int rnd = random.Next(0, 5);
+            int rnd = random.Next(0, (int)Songs.MAX_SONGS);
             PlaySong((Songs)rnd);
         }
 
@@ -1143,7 +1143,7 @@ namespace BrasaNia
                 PlayerList.Add(clientPlayer);
                 clientPlayer.Selected = clientObj;
                 clientObj.SelectedBy = clientPlayer;
-                clientObj.Faction = clientObj.ID + 100;
+                clientObj.Faction = clientObj.ID + GameConstants.PlayerFactionStart;
 
                 
                 SendUpdates();
@@ -1756,7 +1756,7 @@ namespace BrasaNia
         private void CreateExplosion(Vector2 ExPosition, float fScaleFactor, float fExplosionSpeed)
         {
             int nExp = random.Next(0, 11); // IMAGE_EXPLOSION0 (4) .. IMAGE_EXPLOSION10 (14)
-            Images img = (Images)(nExp + 4);
+            Images img = (Images)(nExp + (int)Images.EXPLOSION0);
             Explosion Exp = new Explosion(img, GetSprite(img));
             if(fScaleFactor != 0)
                 Exp.ScaleFactor = fScaleFactor;
@@ -1915,7 +1915,7 @@ namespace BrasaNia
 
             if (p != null)
             {
-                NewObj.Faction = NewObj.ID + 100;
+                NewObj.Faction = NewObj.ID + GameConstants.PlayerFactionStart;
                 p.Selected = NewObj;
                 NewObj.PlayerControlled = true;
             }
@@ -2555,12 +2555,12 @@ namespace BrasaNia
             if (ms.ScrollWheelValue > LastScrollWheelValue)
             {
                 int nDiff = ms.ScrollWheelValue - LastScrollWheelValue;
-                nNotches = nDiff / 120;
+                nNotches = nDiff / GameConstants.MouseWheelNotchValue;
             }
             else
             {
                 int nDiff = LastScrollWheelValue - ms.ScrollWheelValue;
-                nNotches = nDiff / 120;
+                nNotches = nDiff / GameConstants.MouseWheelNotchValue;
                 nNotches *= -1;
             }
 
@@ -2767,9 +2767,9 @@ namespace BrasaNia
                     else if (theObj.CmdState.DecreaseSpeed)
                         fFacingDiff = Math.Abs(GameUtils.CalculateAngleDiffInDegrees(theObj.RotationAngle + 180f, theObj.VelocityAngle));
 
-                    if (fFacingDiff > 30)
+                    if (fFacingDiff > GameConstants.FacingThresholdAngle)
                     {
-                        theObj.TendVelocityToZero(.1f * theObj.Traction);
+                        theObj.TendVelocityToZero(GameConstants.Friction * theObj.Traction);
                     }
 
                     if (theObj.Sliding && theObj.VelocitySpeed <= theObj.MaxSpeed && fFacingDiff <= 1)
@@ -2797,14 +2797,14 @@ namespace BrasaNia
 
         public bool IsFacingForward(SpriteObj theObj)
         {
-            if (Math.Abs(GameUtils.CalculateAngleDiffInDegrees(theObj.RotationAngle, theObj.VelocityAngle)) > 30)
+            if (Math.Abs(GameUtils.CalculateAngleDiffInDegrees(theObj.RotationAngle, theObj.VelocityAngle)) > GameConstants.FacingThresholdAngle)
                 return false;
             return true;
         }
 
         public bool IsFacingBackward(SpriteObj theObj)
         {
-            if (Math.Abs(GameUtils.CalculateAngleDiffInDegrees(theObj.RotationAngle + 180f, theObj.VelocityAngle)) > 30)
+            if (Math.Abs(GameUtils.CalculateAngleDiffInDegrees(theObj.RotationAngle + 180f, theObj.VelocityAngle)) > GameConstants.FacingThresholdAngle)
                 return false;
             return true;
         }
@@ -3671,9 +3671,9 @@ namespace BrasaNia
             }
 
             float fCursmokingratio = (float)theObj.Health / (float)theObj.MaxHealth;
-            if (fCursmokingratio < .33)
+            if (fCursmokingratio < GameConstants.StartSmokingThreshold)
             {
-                theObj.SmokeAmount = (.33f - fCursmokingratio) * 2f;
+                theObj.SmokeAmount = (GameConstants.StartSmokingThreshold - fCursmokingratio) * 2f;
                 UpdateSmoking(theObj);
             }
 

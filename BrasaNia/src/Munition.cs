@@ -41,10 +41,10 @@ namespace BrasaNia
 			//if the player created this munition, increase the velocity
 			if (Creator.PlayerControlled)
 			{
-				fMunitionVelocity *= 1.2f;
+				fMunitionVelocity *= GameConstants.PlayerMunitionVelocityMultiplier;
 			}
 			else
-				Timer *= 1.2f;
+				Timer *= GameConstants.EnemyMunitionTimerMultiplier;
 
 			// Adds the creator's own motion to the turret's muzzle velocity, so a shot fired
 			// forward from a moving unit travels faster, e.g. speed 2 plus muzzle 5 along the same

@@ -293,7 +293,7 @@ namespace BrasaNia
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
 
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
-                            thisSprite.GetFrameDims((int)16), drawColor, RotationAngleInRadians, 
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.EVIL_TURRET_PLATFORM), drawColor, RotationAngleInRadians, 
                             RotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
 
@@ -936,7 +936,7 @@ namespace BrasaNia
             {
                 case ObjTypes.TurretPlatform:
                     AddTurret(GameSpriteFrames.EVIL_TURRET_GUN_2);
-                    Frame = 16;
+                    Frame = (int)GameSpriteFrames.EVIL_TURRET_PLATFORM;
                     nFrameWidth = sprite.GetFrameWidth(Frame);
                     nFrameHeight = sprite.GetFrameHeight(Frame);
                     AccelerationRate = 0;
@@ -995,7 +995,7 @@ namespace BrasaNia
                     RotationAngle = (float)Game1.random.Next(1, 360);
                     // The boulder's look is a random frame from 0 to 62, drawn directly from
                     // m_nFrame.
-                    m_nFrame = 0 + Game1.random.Next(0, 63);
+                    m_nFrame = Game1.random.Next(0, 63);
                     
                     break;
 
@@ -1107,9 +1107,9 @@ namespace BrasaNia
                     VelocityDownUp += nIncrease;
                     // Only downward speed is capped here, at 20; upward speed has no cap in this
                     // method.
-                    if (VelocityDownUp >= 20)
+                    if (VelocityDownUp >= GameConstants.TerminalVelocity)
                     {
-                        VelocityDownUp = 20;
+                        VelocityDownUp = GameConstants.TerminalVelocity;
                     }
                     break;
                 case Dirs.UP:

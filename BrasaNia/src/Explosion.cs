@@ -40,8 +40,8 @@ namespace BrasaNia
                 m_CenterPosition = Position;
                 // Half the size is truncated to an integer, so odd sizes centre half a pixel
                 // toward the top-left.
-                m_CenterPosition.X += (int)(this.SizeX / 2);
-                m_CenterPosition.Y += (int)(this.SizeY / 2);
+                m_CenterPosition.X += this.SizeX / 2;
+                m_CenterPosition.Y += this.SizeY / 2;
                 return m_CenterPosition;
             }
         }
@@ -53,8 +53,8 @@ namespace BrasaNia
 
             // The size comes from frame 0, so the sprite must already have its frames added by
             // SetupExplosionSprite.
-            m_nSizeX = (int)(thisSprite.GetFrameWidth(0));
-            m_nSizeY = (int)(thisSprite.GetFrameHeight(0));
+            m_nSizeX = thisSprite.GetFrameWidth(0);
+            m_nSizeY = thisSprite.GetFrameHeight(0);
         }
 
         public void Explode()

@@ -137,8 +137,7 @@ namespace BrasaNia
             PreLoadAll();
             LoadAll();
 
-            int rnd = random.Next(0, (int)Songs.MAX_SONGS);
-            PlaySong((Songs)rnd);
+            PlaySong((Songs)random.Next(0, (int)Songs.MAX_SONGS));
         }
 
         /// <summary>
@@ -955,8 +954,7 @@ namespace BrasaNia
             MunitionsList.Clear();
             LoadAll();
 
-            int rnd = random.Next(0, (int)Songs.MAX_SONGS);
-            PlaySong((Songs)rnd);
+            PlaySong((Songs)random.Next(0, (int)Songs.MAX_SONGS));
         }
 
         private void DoButtonHost()
@@ -1661,8 +1659,7 @@ namespace BrasaNia
         private void SendUpdateObj2(SpriteObj o)
         {
             
-            string str = ""; 
-            str = "";
+            string str = "";
             
             // add code
             str += (char)MsgCodes.UPDATE_OBJ2;
@@ -1695,7 +1692,6 @@ namespace BrasaNia
         private void SendUpdateCmdState(SpriteObj o)
         {
             string str = "";
-            str = "";
             
             // add code
             str += (char)MsgCodes.CMD_STATE;
@@ -2646,8 +2642,8 @@ namespace BrasaNia
             thisPlayer.CurrentMouseState = Mouse.GetState();
             thisPlayer.CurrentKeyboardState = Keyboard.GetState();
 
-            curMousePos.X = (float)thisPlayer.CurrentMouseState.X;
-            curMousePos.Y = (float)thisPlayer.CurrentMouseState.Y;
+            curMousePos.X = thisPlayer.CurrentMouseState.X;
+            curMousePos.Y = thisPlayer.CurrentMouseState.Y;
 
             // process input only if game is active and the mouse is inside the game area
             if (!IsActive || !IsMouseInsideGame(thisPlayer.CurrentMouseState))
@@ -2863,7 +2859,7 @@ namespace BrasaNia
             {
                 if (theObj != p && ExcludedId != p.ID)
                 {
-                    P_a_last = GameUtils.CalculateNewPosition(theObj.Position, Angle, (float)Speed);
+                    P_a_last = GameUtils.CalculateNewPosition(theObj.Position, Angle, Speed);
                     Sphere.Center.X = P_a_last.X;
                     Sphere.Center.Y = P_a_last.Y;
                     Sphere.Center.Z = 0;
@@ -3661,7 +3657,7 @@ namespace BrasaNia
             }
             else
             {
-                theObj.Health -=  (int)((float)nDamage * GameOptions.FriendlyDamageMultiplier);
+                theObj.Health -= (int)(nDamage * GameOptions.FriendlyDamageMultiplier);
             }
             
 

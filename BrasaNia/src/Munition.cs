@@ -50,7 +50,7 @@ namespace BrasaNia
 			// forward from a moving unit travels faster, e.g. speed 2 plus muzzle 5 along the same
 			// angle gives 7.
 			GameUtils.CalculateVectorSum(Creator.VelocityAngle, Creator.VelocitySpeed, FiringTurret.Angle,fMunitionVelocity, ref m_fTrajectoryAngle, ref fResultantSpeed);
-			VelocitySpeed = (float) fResultantSpeed;
+			VelocitySpeed = fResultantSpeed;
 
 		}
 		public int FiredById

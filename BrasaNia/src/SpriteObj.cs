@@ -189,7 +189,7 @@ namespace BrasaNia
                 NewPosition.Y -= theGun.RotationOrigin.Y;
 
                 GameSpriteFrames Frame = theGun.GetTurretFrame();
-                RotationAngleInRadians = MathHelper.ToRadians((float)theGun.Angle);
+                RotationAngleInRadians = MathHelper.ToRadians(theGun.Angle);
 
                 game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
                     thisSprite.GetFrameDims((int)Frame), drawColor, RotationAngleInRadians,
@@ -216,7 +216,7 @@ namespace BrasaNia
             {
                 case ObjTypes.BattleTank:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
 
                         Vector2 TankTreadRotationOrigin = Vector2.Zero;
                         Vector2 HullNewPosition = DrawPosition;
@@ -235,7 +235,7 @@ namespace BrasaNia
                         AdjustDrawPositionForRotationOrigin(ref TreadNewPosition3, TankTreadRotationOrigin);
 
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, TreadNewPosition3,
-                            thisSprite.GetFrameDims((int)(int)GameSpriteFrames.TANK_BODY), drawColor, RotationAngleInRadians, 
+                            thisSprite.GetFrameDims((int)GameSpriteFrames.TANK_BODY), drawColor, RotationAngleInRadians, 
                             TankTreadRotationOrigin,
                             ScaleFactor, SpriteEffects.None, 0);
 
@@ -276,7 +276,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.FatBottom:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);                        
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);                        
                         Vector2 PositionToPass = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref PositionToPass, RotationOrigin);   // this is needed to make sure he "spins" around the right point        
@@ -287,7 +287,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.TurretPlatform:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
@@ -300,7 +300,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.BabyCrawler:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);   // this is needed to make sure he "spins" around the right point
@@ -312,7 +312,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.ArmorPup:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);   // this is needed to make sure he "spins" around the right point
@@ -324,7 +324,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.Artillery:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin); // this is needed to make sure he "spins" around the right point                        
 
@@ -335,7 +335,7 @@ namespace BrasaNia
                 case ObjTypes.Barrier:
                     {
                         // weird enough, even barriers should rotate (for force field traps, accurately reporting cannon fire damage, etc.)
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
@@ -345,7 +345,7 @@ namespace BrasaNia
                 case ObjTypes.Boulder:
                     {
                         // weird enough, even boulders should rotate (if they're in a BigBoy's tread path, for example)
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
@@ -355,7 +355,7 @@ namespace BrasaNia
                 case ObjTypes.Fence:
                     {
                         // weird enough, even fences should rotate (if in a BigBoy's tread path, for example)
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
@@ -365,7 +365,7 @@ namespace BrasaNia
                 case ObjTypes.XBeam:
                     {
                         // weird enough, even x-beams should rotate (if in a BigBoy's tread path, for example)
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);
                         game.spriteBatch.Draw(thisSprite.SpriteTexture, NewPosition,
@@ -374,7 +374,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.Jeep:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);   // this is needed to make sure he "spins" around the right point
                         Vehicle vehicle = this as Vehicle;
@@ -384,7 +384,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.HoverTank:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin);   // this is needed to make sure he "spins" around the right point
 
@@ -399,7 +399,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.BigBoy:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
 
                         Vector2 TankTreadRotationOrigin = Vector2.Zero;
                         Vector2 HullNewPosition = DrawPosition;
@@ -452,7 +452,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.Viper:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin); // this is needed to make sure he "spins" around the right point
@@ -464,7 +464,7 @@ namespace BrasaNia
                     } break;
                 case ObjTypes.CommRover:
                     {
-                        float RotationAngleInRadians = MathHelper.ToRadians((float)RotationAngle);
+                        float RotationAngleInRadians = MathHelper.ToRadians(RotationAngle);
                         Vector2 NewPosition = DrawPosition;
 
                         AdjustDrawPositionForRotationOrigin(ref NewPosition, RotationOrigin); // this is needed to make sure he "spins" around the right point
@@ -710,7 +710,7 @@ namespace BrasaNia
             }
             // The muzzle is pushed out from the mount point along the turret angle by the turret's
             // RotationOrigin.Y, i.e. the distance from its pivot to the top edge of its frame.
-            FiringPos = GameUtils.CalculateNewPosition(FiringPos, theTurret.Angle, (float)theTurret.RotationOrigin.Y);
+            FiringPos = GameUtils.CalculateNewPosition(FiringPos, theTurret.Angle, theTurret.RotationOrigin.Y);
         }
 
         public Turret ChangeTurret(Turret Gun, GameSpriteFrames TurretFrame)
@@ -741,8 +741,7 @@ namespace BrasaNia
 
         public void DeleteAllTurrets()
         {
-            int n = 0;
-            n = (Guns.Count - 1);
+            int n = Guns.Count - 1;
             // Removing from the end avoids shifting the remaining elements on each removal.
             while (n >= 0)
             {
@@ -928,11 +927,10 @@ namespace BrasaNia
             thisSprite = sprite;
             ID = nID;
 
-            ObjTypes ObjectType = NewObjType;
             int nFrameWidth = 0;
             int nFrameHeight = 0;
 
-            switch (ObjectType)
+            switch (NewObjType)
             {
                 case ObjTypes.TurretPlatform:
                     AddTurret(GameSpriteFrames.EVIL_TURRET_GUN_2);
@@ -979,20 +977,16 @@ namespace BrasaNia
                     // Boulders get a random scale from 0.2 up to just below 1.0, and mass, health
                     // and size are all scaled by it. For example 0.5 gives mass 150, health 300
                     // and a frame half the width of frame 0.
-                    ScaleFactor = (0.2f + (float)(Game1.random.NextDouble() * 0.8f));
-                    float FloatInt = (float)Mass * ScaleFactor;
-                    Mass = (int)FloatInt;
-                    FloatInt = (float)MaxHealth * ScaleFactor;                    
-                    MaxHealth = (int)FloatInt;
+                    ScaleFactor = 0.2f + (float)(Game1.random.NextDouble() * 0.8f);
+                    Mass = (int)(Mass * ScaleFactor);
+                    MaxHealth = (int)(MaxHealth * ScaleFactor);
                     Health = MaxHealth;
-                    FloatInt = (ScaleFactor * (float)sprite.GetFrameWidth(0));
-                    sprite.GetFrameHeight(0);
-                    nFrameWidth = (int)FloatInt;
+                    nFrameWidth = (int)(ScaleFactor * sprite.GetFrameWidth(0));
                     // Both sides use the scaled width, so boulder bounds are always square.
-                    nFrameHeight = (int)FloatInt;
+                    nFrameHeight = nFrameWidth;
                     // A random starting angle is applied through RotationAngle before SetSize.
                     // Guns are empty for boulders, so no turret turning happens.
-                    RotationAngle = (float)Game1.random.Next(1, 360);
+                    RotationAngle = Game1.random.Next(1, 360);
                     // The boulder's look is a random frame from 0 to 62, drawn directly from
                     // m_nFrame.
                     m_nFrame = Game1.random.Next(0, 63);
@@ -1033,14 +1027,14 @@ namespace BrasaNia
                     RotationTurnSpeed = 1.0f;
                     MaxConstantMotionState = 5;
                     ConstantMotionStateChangeSpeed = 0.6f;
-                    AccelerationRate = (0.05f);
+                    AccelerationRate = 0.05f;
                     // The reverse values are set after the forward ones because the forward
                     // setters overwrite them.
-                    AccelerationRateReverse = (AccelerationRate);
+                    AccelerationRateReverse = AccelerationRate;
                     MaxSpeed = 3.0f;
-                    MaxSpeedReverse = (MaxSpeed);
+                    MaxSpeedReverse = MaxSpeed;
                     MaxHealth = 700;
-                    Health = (MaxHealth);
+                    Health = MaxHealth;
                     Traction = 0.02f;
                     SlideSpeed = 0;
                     Mass = 200;
@@ -1131,14 +1125,14 @@ namespace BrasaNia
 
         public void BoundedIncreaseVelocity()
         {
-            BoundedChangeVelocity(AccelerationRate, (float)RotationAngle, MaxSpeed);
+            BoundedChangeVelocity(AccelerationRate, RotationAngle, MaxSpeed);
         }
 
         public void BoundedDecreaseVelocity()
         {
             // Reverse acceleration pushes at the opposite heading, 180 degrees from the hull, up
             // to the reverse bound.
-            BoundedChangeVelocity(AccelerationRateReverse, (float)RotationAngle - 180, MaxSpeedReverse);
+            BoundedChangeVelocity(AccelerationRateReverse, RotationAngle - 180, MaxSpeedReverse);
         }
 
         public void UpdateVelocitySpeedAndAngle()
@@ -1259,7 +1253,6 @@ namespace BrasaNia
         public int GetFrameForConstantMotionState()
         {
             int nRetVal = 0;
-            ObjTypes ObjType = this.ObjType;
             if (ObjType == ObjTypes.HoverTank)
             {
                 // The fractional state is truncated to pick a frame. Any value outside 0 to 5, or
@@ -1333,7 +1326,7 @@ namespace BrasaNia
 
         public void Draw(Game1 game)
         {
-            Draw(game, (int)Frame);
+            Draw(game, Frame);
         }
 
         private void DrawLine(SpriteBatch batch, Texture2D blank,

@@ -168,12 +168,12 @@ namespace BrasaNia
         {
             get { return m_fExplosionHitSpeed; }
         }
-        float m_fExplosionMissScaleFactor = 0.33333334f;
+        float m_fExplosionMissScaleFactor = 1f / 3;
         public float ExplosionMissScaleFactor
         {
             get { return m_fExplosionMissScaleFactor; }
         }
-        float m_fExplosionMissSpeed = 0.90000004f;
+        float m_fExplosionMissSpeed = 0.3f * 3;
         public float ExplosionMissSpeed
         {
             get { return m_fExplosionMissSpeed; }
@@ -386,8 +386,8 @@ namespace BrasaNia
             TurretFrames.Add(NewTurretFrame);
             // The horizontal rotation origin is always the frame centre. Each case below sets only
             // the vertical pivot.
-            m_RotationOrigin.X = (float)(theSprite.GetFrameWidth((int)NewTurretFrame) / 2); //Rotation always in the Center
-            Sphere.Radius = (float)theSprite.GetFrameHeight((int)NewTurretFrame);
+            m_RotationOrigin.X = theSprite.GetFrameWidth((int)NewTurretFrame) / 2; //Rotation always in the Center
+            Sphere.Radius = theSprite.GetFrameHeight((int)NewTurretFrame);
 
             switch (NewTurretFrame)
             {
@@ -487,8 +487,8 @@ namespace BrasaNia
 
             // The munition size is read after SetupGun so it matches the munition frame that was
             // just chosen.
-            m_nMunitionSizeX = (int)(theSprite.GetFrameWidth((int)m_MunitionFrame));
-            m_nMunitionSizeY = (int)(theSprite.GetFrameHeight((int)m_MunitionFrame));
+            m_nMunitionSizeX = theSprite.GetFrameWidth((int)m_MunitionFrame);
+            m_nMunitionSizeY = theSprite.GetFrameHeight((int)m_MunitionFrame);
         }
     }
 }

@@ -256,8 +256,6 @@ namespace BrasaNia
             // Called once after the switch; a type with no case reaches here with the size
             // SpriteObj set.
             SetSize(nWidth, nHeight);
-            return;
-            
         }
 
         public VehicleTypes VehicleType

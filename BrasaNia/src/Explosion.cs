@@ -10,11 +10,11 @@ namespace BrasaNia
     /// </summary>
     public class Explosion
     {
-        Images n_mExplosionImage = Images.EXPLOSION0;
+        Images m_ExplosionImage = Images.EXPLOSION0;
         public Images Image
         {
-            set { n_mExplosionImage = value; }
-            get { return n_mExplosionImage; }
+            set { m_ExplosionImage = value; }
+            get { return m_ExplosionImage; }
         }
 
         int m_nSizeX;

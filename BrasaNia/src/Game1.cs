@@ -2915,42 +2915,42 @@ namespace BrasaNia
 
         protected bool DoRotateLeft(SpriteObj theObj)
         {
-            float nTmpDegreesOfRotation = theObj.RotationTurnSpeed;
+            float fDegreesOfRotation = theObj.RotationTurnSpeed;
             if (theObj.ObjType == ObjTypes.Jeep)
             {
                 if (!theObj.CmdState.IncreaseSpeed && theObj.Sliding)
                 {
-                    nTmpDegreesOfRotation *= 1.3f;
+                    fDegreesOfRotation *= 1.3f;
                 }
             }
-            return DoRotateLeft(theObj, nTmpDegreesOfRotation);
+            return DoRotateLeft(theObj, fDegreesOfRotation);
         }
 
         protected bool DoRotateRight(SpriteObj theObj)
         {
-            float nTmpDegreesOfRotation = theObj.RotationTurnSpeed;
+            float fDegreesOfRotation = theObj.RotationTurnSpeed;
             if (theObj.ObjType == ObjTypes.Jeep)
             {
                 if (!theObj.CmdState.IncreaseSpeed && theObj.Sliding)
                 {
-                    nTmpDegreesOfRotation *= 1.3f;
+                    fDegreesOfRotation *= 1.3f;
                 }
             }
-            return DoRotateRight(theObj, nTmpDegreesOfRotation);
+            return DoRotateRight(theObj, fDegreesOfRotation);
         }
 
         protected bool DoRotateLeft(SpriteObj theObj, float fRotationSpeed)
         {
-            float nOldRotationAngle = theObj.RotationAngle;
+            float fOldRotationAngle = theObj.RotationAngle;
             theObj.RotateLeft(fRotationSpeed);
-            return DoFinishRotate(theObj, nOldRotationAngle);
+            return DoFinishRotate(theObj, fOldRotationAngle);
         }
 
         protected bool DoRotateRight(SpriteObj theObj, float fRotationSpeed)
         {
-            float nOldRotationAngle = theObj.RotationAngle;
+            float fOldRotationAngle = theObj.RotationAngle;
             theObj.RotateRight(fRotationSpeed);
-            return DoFinishRotate(theObj, nOldRotationAngle);
+            return DoFinishRotate(theObj, fOldRotationAngle);
         }
 
         protected void UpdateVelocityAngleOnRotate(SpriteObj theObj)
@@ -3666,10 +3666,10 @@ namespace BrasaNia
                 theObj.Health = 0;
             }
 
-            float fCursmokingratio = (float)theObj.Health / (float)theObj.MaxHealth;
-            if (fCursmokingratio < GameConstants.StartSmokingThreshold)
+            float fHealthRatio = (float)theObj.Health / (float)theObj.MaxHealth;
+            if (fHealthRatio < GameConstants.StartSmokingThreshold)
             {
-                theObj.SmokeAmount = (GameConstants.StartSmokingThreshold - fCursmokingratio) * 2f;
+                theObj.SmokeAmount = (GameConstants.StartSmokingThreshold - fHealthRatio) * 2f;
                 UpdateSmoking(theObj);
             }
 

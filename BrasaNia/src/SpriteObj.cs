@@ -52,9 +52,9 @@ namespace BrasaNia
 
         private float m_fRotationAngle;
 
-        private float m_fMoveSpeed;
+        private float m_fAccelerationRate;
         private float m_fBrakeRate;
-        private float m_fMoveSpeedReverse;
+        private float m_fAccelerationRateReverse;
         private float m_fSpeedBound;
         private float m_fSpeedBoundReverse;
 
@@ -606,14 +606,14 @@ namespace BrasaNia
         {
             get
             {
-                return m_fMoveSpeed;
+                return m_fAccelerationRate;
             }
             set
             {
                 // Setting the forward rate also overwrites the reverse rate, so
                 // AccelerationRateReverse must be assigned afterwards to differ.
-                m_fMoveSpeed = value;
-                m_fMoveSpeedReverse = value;
+                m_fAccelerationRate = value;
+                m_fAccelerationRateReverse = value;
             }
         }
 
@@ -627,9 +627,9 @@ namespace BrasaNia
         {
             get
             {
-                return m_fMoveSpeedReverse;
+                return m_fAccelerationRateReverse;
             }
-            set { m_fMoveSpeedReverse = value; }
+            set { m_fAccelerationRateReverse = value; }
         }
 
         public float MaxSpeed
@@ -1093,12 +1093,12 @@ namespace BrasaNia
             }
         }
 
-        public void IncreaseUpOrDownVelocity(Dirs Dir, float nIncrease)
+        public void IncreaseUpOrDownVelocity(Dirs Dir, float fIncrease)
         {
             switch (Dir)
             {
                 case Dirs.DOWN:
-                    VelocityDownUp += nIncrease;
+                    VelocityDownUp += fIncrease;
                     // Only downward speed is capped here, at 20; upward speed has no cap in this
                     // method.
                     if (VelocityDownUp >= GameConstants.TerminalVelocity)
@@ -1107,14 +1107,14 @@ namespace BrasaNia
                     }
                     break;
                 case Dirs.UP:
-                    VelocityDownUp -= nIncrease;
+                    VelocityDownUp -= fIncrease;
                     break;
             }
         }
 
-        public void BoundedIncreaseUpOrDownVelocity(Dirs Dir, float nIncrease, int nBound)
+        public void BoundedIncreaseUpOrDownVelocity(Dirs Dir, float fIncrease, int nBound)
         {
-            IncreaseUpOrDownVelocity(Dir, nIncrease);
+            IncreaseUpOrDownVelocity(Dir, fIncrease);
             // The bound is compared against the signed speed in the chosen direction, so for UP
             // this is the negated VelocityDownUp.
             if (GetUpOrDownVelocity(Dir) >= nBound)
@@ -1181,19 +1181,19 @@ namespace BrasaNia
 
 
 
-        public void TendVelocityToZero(float nAmount)
+        public void TendVelocityToZero(float fAmount)
         {
             // The speed is moved toward zero from either side and never overshoots, then the
             // vector is rebuilt along the stored VelocityAngle. A stale VelocityAngle would send
             // the slowed velocity in the wrong direction.
             if (VelocitySpeed > 0)
             {
-                VelocitySpeed -= nAmount;
+                VelocitySpeed -= fAmount;
                 if (VelocitySpeed <= 0) VelocitySpeed = 0;
             }
             else
             {
-                VelocitySpeed += nAmount;
+                VelocitySpeed += fAmount;
                 if (VelocitySpeed >= 0) VelocitySpeed = 0;
             }
             UpdateVelocityVector();

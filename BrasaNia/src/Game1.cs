@@ -50,7 +50,7 @@ namespace BrasaNia
 
         public Options GameOptions = new Options();
 
-        public Color drawColor = new Color(255, 255, 255, 255);
+        public Color drawColor = Color.White;
         public List<Button> ButtonList = new List<Button>();
         public List<Sprite> ImageList = new List<Sprite>();
         public List<SpriteObj> DrawingList = new List<SpriteObj>(); // DrawingList contains references to all SpriteObj objects being drawn
@@ -3316,7 +3316,7 @@ namespace BrasaNia
             switch (System)
             {
                 case ParticleSystems.Smoke:
-                    Engine = new ParticleEngine(SmokeTextures, new Vector2(0, 0));
+                    Engine = new ParticleEngine(SmokeTextures, Vector2.Zero);
                     Engine.color.R = 150;
                     Engine.color.G = 150;
                     Engine.color.B = 150;
@@ -3330,7 +3330,7 @@ namespace BrasaNia
                     Engine.TimeToLiveVariable = 100;
                     break;
                 case ParticleSystems.Dust:
-                    Engine = new ParticleEngine(DustTextures, new Vector2(0, 0));
+                    Engine = new ParticleEngine(DustTextures, Vector2.Zero);
                     Engine.AngularVelocityFactor = 0.1f;
                     Engine.VelocityXFactor = 0.2f;
                     Engine.VelocityYFactor = 0.2f;
@@ -3341,7 +3341,7 @@ namespace BrasaNia
                     Engine.TimeToLiveVariable = 30;
                     break;
                 case ParticleSystems.Flamethrower:
-                    Engine = new ParticleEngine(SmokeTextures, new Vector2(0, 0));
+                    Engine = new ParticleEngine(SmokeTextures, Vector2.Zero);
                     Engine.color.R = 199;
                     Engine.color.G = 91;
                     Engine.color.B = 18;

@@ -158,22 +158,22 @@ namespace BrasaNia
             get { return m_nMunitionSizeY; }
         }
 
-        float m_fExplosionHitScaleFactor = 1.0f;
+        float m_fExplosionHitScaleFactor = Explosion.DefaultScaleFactor;
         public float ExplosionHitScaleFactor
         {
             get { return m_fExplosionHitScaleFactor; }
         }
-        float m_fExplosionHitSpeed = 0.3f;
+        float m_fExplosionHitSpeed = Explosion.DefaultExplosionSpeed;
         public float ExplosionHitSpeed
         {
             get { return m_fExplosionHitSpeed; }
         }
-        float m_fExplosionMissScaleFactor = 1f / 3;
+        float m_fExplosionMissScaleFactor = Explosion.DefaultScaleFactor / 3;
         public float ExplosionMissScaleFactor
         {
             get { return m_fExplosionMissScaleFactor; }
         }
-        float m_fExplosionMissSpeed = 0.3f * 3;
+        float m_fExplosionMissSpeed = Explosion.DefaultExplosionSpeed * 3;
         public float ExplosionMissSpeed
         {
             get { return m_fExplosionMissSpeed; }
